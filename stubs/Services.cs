@@ -34,7 +34,7 @@ namespace Unity.Services.Lobbies
 {
     public class LobbyServiceException : Exception
     {
-        public LobbyServiceException(string message) : base(message) { }
+        internal LobbyServiceException(string message) : base(message) { }
     }
 
     public static class Lobbies
@@ -98,21 +98,21 @@ namespace Unity.Services.Lobbies.Models
     {
         public string Id, Name, HostId;
         public int MaxPlayers;
-        public bool IsPrivate;
+        internal bool IsPrivate;
         public List<Player> Players;
         public Dictionary<string, DataObject> Data;
     }
 
     public class Player
     {
-        public string Id;
+        internal string Id;
         public Dictionary<string, PlayerDataObject> Data;
     }
 
     public class DataObject
     {
         public enum VisibilityOptions { Public, Member, Private }
-        public VisibilityOptions Visibility;
+        internal VisibilityOptions Visibility;
         public string Value;
 
         public DataObject(VisibilityOptions visibility, string value)
@@ -125,8 +125,8 @@ namespace Unity.Services.Lobbies.Models
     public class PlayerDataObject
     {
         public enum VisibilityOptions { Public, Member, Private }
-        public VisibilityOptions Visibility;
-        public string Value;
+        internal VisibilityOptions Visibility;
+        internal string Value;
 
         public PlayerDataObject(VisibilityOptions visibility, string value)
         {
