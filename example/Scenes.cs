@@ -62,27 +62,21 @@ public static class Scenes
     public static void Run(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        string[] button = words.Length == 2 ? words[1].Split('.') : new string[0];
-        Type type = button.Length == 2 ? typeof(MenuManager).Assembly.GetType(button[0]) : null;
-        object target = type == null ? null : typeof(UnityEngine.Object).GetMethod("FindAnyObjectByType")
-            .MakeGenericMethod(type).Invoke(null, null);
-        MethodInfo method = type?.GetMethod(button[1]);
-        float x = 0, z = 0;
-        bool numbers = words.Skip(1).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _));
-        if (numbers && words.Length > 1) x = float.Parse(words[1], CultureInfo.InvariantCulture);
-        if (numbers && words.Length > 2) z = float.Parse(words[2], CultureInfo.InvariantCulture);
+        float[] numbers = words.Skip(1)
+            .Select(word => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN).ToArray();
+        bool numeric = !numbers.Any(float.IsNaN);
         switch (words.FirstOrDefault())
         {
-            case "wait" when numbers && words.Length == 2:
-                for (int i = 0; i < Math.Round(x / FrameSeconds); i++) Engine.Frame(FrameSeconds);
+            case "wait" when numeric && numbers.Length == 1:
+                for (int i = 0; i < Math.Round(numbers[0] / FrameSeconds); i++) Engine.Frame(FrameSeconds);
                 return;
-            case "click" when numbers && words.Length == 3:
-                Engine.Click(x, z);
+            case "click" when numeric && numbers.Length == 2:
+                Engine.Click(numbers[0], numbers[1]);
                 break;
             case "key" when words.Length == 2 && Enum.TryParse(words[1], out KeyCode key):
                 Engine.Press(key);
                 break;
-            case "press" when target != null && method != null:
+            case "press" when words.Length == 2 && Button(words[1], out object target) is MethodInfo method:
                 method.Invoke(target, new object[method.GetParameters().Length]);
                 break;
             case "look":
@@ -220,7 +214,18 @@ public static class Scenes
         new GameObject("Cutscene").AddComponent<cutscript>();
     }
 
-    static GameObject Prefab(string name, string tag)
+    /// <summary>The public method of TYPE.METHOD, and the first active TYPE component to call it on.</summary>
+    static MethodInfo Button(string name, out object target)
+    {
+        string[] parts = name.Split('.');
+        Type type = parts.Length == 2 ? typeof(MenuManager).Assembly.GetType(parts[0]) : null;
+        bool component = type != null && typeof(Component).IsAssignableFrom(type);
+        target = component ? typeof(UnityEngine.Object).GetMethod("FindAnyObjectByType").MakeGenericMethod(type).Invoke(null, null) : null;
+        return target == null ? null : type.GetMethod(parts[1]);
+    }
+
+    /// <summary>An inactive object that never wakes, for Instantiate to copy.</summary>
+    public static GameObject Prefab(string name, string tag)
     {
         var prefab = new GameObject(name) { tag = tag };
         prefab.SetActive(false);

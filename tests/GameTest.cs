@@ -20,11 +20,18 @@ public abstract class GameTest
         foreach (string line in lines) Scenes.Run(line);
     }
 
+    /// <summary>From the start to the Game scene.</summary>
+    protected static void Play()
+    {
+        Scenes.Start();
+        Run("wait 0.1", "press MenuManager.Play");
+    }
+
     /// <summary>From the start to the Game scene, then the find-match button.</summary>
     protected static void Host()
     {
-        Scenes.Start();
-        Run("wait 0.1", "press MenuManager.Play", "press MenuManager.RaiseCreateOrJoinLobbyEvent");
+        Play();
+        Run("press MenuManager.RaiseCreateOrJoinLobbyEvent");
     }
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindAnyObjectByType<T>();

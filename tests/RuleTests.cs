@@ -42,8 +42,7 @@ public class RuleTests : GameTest
     [Fact]
     public void LostOnlyOnceDeathsReachThePlayerTotal()
     {
-        Scenes.Start();
-        Run("wait 0.1", "press MenuManager.Play");
+        Play();
         Scenes.TotalPlayers.Value = 2;
         Scenes.PlayerDeath.Raise();
         Run("wait 0.1");
@@ -56,8 +55,7 @@ public class RuleTests : GameTest
     [Fact]
     public void TintsWrapRoundAndBoostIconsGoOutFromTheThirdDown()
     {
-        Scenes.Start();
-        Run("wait 0.1", "press MenuManager.Play");
+        Play();
         var ui = Find<UIManager>();
         for (int i = 0; i < 4; i++) ui.ChangeGameTint();
         Assert.Equal(ui.PurpleTint, ui.UIPanel.color);
@@ -77,8 +75,7 @@ public class RuleTests : GameTest
     [Fact]
     public void SpawnerSpawnsOnlyOnTheHostAndOnlyRandomBurstsFacingTheCentre()
     {
-        Scenes.Start();
-        Run("wait 0.1", "press MenuManager.Play");
+        Play();
         var spawner = Find<Spawner>();
         spawner.Data = new WaveData { SpawnPattern = "random", EnemiesPerBurst = 3 };
         spawner.SpawnEnemies();
@@ -100,13 +97,11 @@ public class RuleTests : GameTest
         int deaths = 0;
         var death = new GameEvent();
         Listen(death, () => deaths++);
-        var player = new GameObject("Player") { tag = "Player" };
-        player.SetActive(false);
+        GameObject player = Scenes.Prefab("Player", "Player");
         player.transform.position = new Vector3(50, 0, 0);
         player.AddComponent<Collider>();
         player.AddComponent<NetworkObject>();
-        var enemy = new GameObject("Enemy") { tag = "Enemy" };
-        enemy.SetActive(false);
+        GameObject enemy = Scenes.Prefab("Enemy", "Enemy");
         enemy.AddComponent<Collider>();
         enemy.AddComponent<NetworkObject>();
         var basicEnemy = enemy.AddComponent<BasicEnemy>();
