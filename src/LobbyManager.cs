@@ -254,14 +254,17 @@ public class LobbyManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Removes this player, stops networking and heartbeats, and deletes the lobby when hosting.
+    /// Removes this player, or deletes the lobby when hosting, and stops networking and heartbeats.
     /// </summary>
     public async void LeaveLobby() {
         //Leaves a lobby, clients and hosts both use this
         try {
             string playerId = AuthenticationService.Instance.PlayerId;
 
-            await LobbyService.Instance.RemovePlayerAsync(_joinedLobby.Id, playerId);
+            // The host stays until it deletes the lobby below; once removed it would no longer be host.
+            if(!_isHost) {
+                await LobbyService.Instance.RemovePlayerAsync(_joinedLobby.Id, playerId);
+            }
 
             NetworkManager.Singleton.Shutdown();
 

@@ -49,6 +49,6 @@ public class Spawner : NetworkBehaviour
     private void OnDrawGizmosSelected() // Draws a red cube in the scene view to specify the size of the spawning area
     {
         Gizmos.color = new Color(1,0,0,0.5f);
-        Gizmos.DrawCube(transform.localPosition, Size);
+        Gizmos.DrawCube(transform.position, Size);
     }
 }

@@ -15,8 +15,9 @@ public class VideoPlayerUI : MonoBehaviour
     void Start()
     {
  
-        // Automatically play video when playing current scene.
+        // Automatically play video when playing current scene; the texture exists once it is prepared.
         rawImage.texture = videoPlayer.texture;
+        videoPlayer.prepareCompleted += source => rawImage.texture = source.texture;
         videoPlayer.Play();
     }
 }

@@ -81,9 +81,21 @@ namespace Unity.Services.Lobbies
             return lobby;
         }
 
-        public async Task RemovePlayerAsync(string lobbyId, string playerId) => Find(lobbyId).Players.RemoveAll(p => p.Id == playerId);
+        /// <summary>When the host leaves, host rights pass to the next player still in the lobby.</summary>
+        public async Task RemovePlayerAsync(string lobbyId, string playerId)
+        {
+            Lobby lobby = Find(lobbyId);
+            lobby.Players.RemoveAll(p => p.Id == playerId);
+            if (lobby.HostId == playerId && lobby.Players.Count > 0) lobby.HostId = lobby.Players[0].Id;
+        }
 
-        public async Task DeleteLobbyAsync(string lobbyId) => _lobbies.Remove(Find(lobbyId));
+        /// <summary>Only the lobby's host may delete it.</summary>
+        public async Task DeleteLobbyAsync(string lobbyId)
+        {
+            Lobby lobby = Find(lobbyId);
+            if (lobby.HostId != Me) throw new LobbyServiceException("Only the host can delete the lobby");
+            _lobbies.Remove(lobby);
+        }
 
         public async Task SendHeartbeatPingAsync(string lobbyId) => _heartbeats[Find(lobbyId).Id] = DateTime.UtcNow;
 

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Unity.Netcode;
 using Unity.Services.Authentication;
 using Unity.Services.Lobbies;
+using Unity.Services.Lobbies.Models;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -46,6 +47,7 @@ public class JobTests : GameTest
         Assert.NotNull(Find<PlayerController>());
         Assert.Equal(1, Scenes.TotalPlayers.Value);
 
+        Field<Lobby>(Find<LobbyManager>(), "_joinedLobby").Players.Add(new Player());
         Run("press LobbyManager.LeaveLobby");
         Assert.False(NetworkManager.Singleton.IsHost);
         Assert.Null(Find<PlayerController>());

@@ -162,6 +162,7 @@ public class RuleTests : GameTest
         }
         finally
         {
+            lobby.HostId = AuthenticationService.Instance.PlayerId; // the other host's sign-in was replaced
             await LobbyService.Instance.DeleteLobbyAsync(lobby.Id);
         }
     }
