@@ -47,12 +47,12 @@ public class PlayerController : NetworkBehaviour
     {
         if (Input.GetMouseButtonDown(0))
         {
-            RaycastHit ray;
-            if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out ray, Mathf.Infinity))
+            RaycastHit hit;
+            if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity))
             {
-                if(ray.collider.CompareTag("Ground"))
+                if(hit.collider.CompareTag("Ground"))
                 {
-                    targetPosition = ray.point;
+                    targetPosition = hit.point;
                     targetMarkerPrefab.transform.position = targetPosition + (Vector3.up * 0.1f);
                     targetMarkerPrefab.SetActive(true);
                     // The marker hides after this many seconds, e.g. a click at 10.0 with the 0.5
