@@ -116,8 +116,8 @@ public class LobbyManager : MonoBehaviour {
             JoinAllocation a = await RelayService.Instance.JoinAllocationAsync(
                 lobby.Data[_joinKeyCode].Value);
 
-            //Set the details to the transform
-            SetTransformAsClient(a);
+            //Set the details to the transport
+            SetTransportAsClient(a);
 
             // Connect client
             NetworkManager.Singleton.StartClient();
@@ -145,7 +145,7 @@ public class LobbyManager : MonoBehaviour {
     /// <summary>
     /// The client also needs the host connection data to reach the host through Relay.
     /// </summary>
-    private void SetTransformAsClient(JoinAllocation a) {
+    private void SetTransportAsClient(JoinAllocation a) {
         _transport.SetClientRelayData(
             a.RelayServer.IpV4,
             (ushort)a.RelayServer.Port,
