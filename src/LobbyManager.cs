@@ -229,7 +229,7 @@ public class LobbyManager : MonoBehaviour {
     /// Builds the player entry with a name visible to lobby members only.
     /// </summary>
     private Player GetPlayer() {
-        Player player = new Player {
+        return new Player {
             Data = new Dictionary<string, PlayerDataObject>() {
                 { "PlayerName", new PlayerDataObject(
                     PlayerDataObject.VisibilityOptions.Member,
@@ -237,7 +237,6 @@ public class LobbyManager : MonoBehaviour {
                 }
             }
         };
-        return player;
     }
 
     private async void UpdatePlayerName(string newPlayerName) {
