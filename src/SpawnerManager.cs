@@ -25,7 +25,7 @@ public class SpawnerManager : MonoBehaviour
 
     
     private Waves _waveList;
-    private float _timeToTriggerNextWave;
+    private float _timeToTriggerNextBurst;
     private float _timeToStartWave;
     private float _timeToEndWave;
     private bool _waveStarted;
@@ -57,7 +57,7 @@ public class SpawnerManager : MonoBehaviour
         // Alternates between a running wave and a delay before the next one.
         if (_waveStarted) // Wave is running
         {
-            if (Time.time >= _timeToTriggerNextWave) // If the wave has started, and we meet the Delay Per Burst, spawn another burst
+            if (Time.time >= _timeToTriggerNextBurst) // If the wave has started, and we meet the Delay Per Burst, spawn another burst
             {
                 // The index picks a listener, so four spawners must be registered.
                 SpawnEnemies.RaiseId(Random.Range(0, 4));
@@ -144,7 +144,7 @@ public class SpawnerManager : MonoBehaviour
     /// </summary>
     private void ResetWaveTimer()
     {
-        _timeToTriggerNextWave = Time.time + _waveList.ListOfWaves[WaveCounter.Value].DelayPerBurstSeconds;
+        _timeToTriggerNextBurst = Time.time + _waveList.ListOfWaves[WaveCounter.Value].DelayPerBurstSeconds;
     }
 
     private void ResetWaveStartDelayTimer()
