@@ -24,10 +24,10 @@ public class UIManager : MonoBehaviour
     public Image UIPanel;
 
     private List<Color> _gameTintList;
-    private int _gameTintCount;
+    private int _gameTintIndex;
     private void Start()
     {
-        _gameTintCount = 0;
+        _gameTintIndex = 0;
         _gameTintList = new List<Color>
         {
             GreenTint, BlueTint, YellowTint, RedTint,PurpleTint
@@ -41,12 +41,12 @@ public class UIManager : MonoBehaviour
     public void ChangeGameTint()
     {
         // Five tints wrap around, so round 6 is green again.
-        _gameTintCount++;
-        if (_gameTintCount >= _gameTintList.Count)
+        _gameTintIndex++;
+        if (_gameTintIndex >= _gameTintList.Count)
         {
-            _gameTintCount = 0;
+            _gameTintIndex = 0;
         }
-        UIPanel.color = _gameTintList[_gameTintCount];
+        UIPanel.color = _gameTintList[_gameTintIndex];
     }
     public void UpdateRoundCounterUI()
     {
